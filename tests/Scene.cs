@@ -11,6 +11,27 @@ public static class Scene
     {
         EngineHost.Reset();
         EngineHost.Platform = platform;
+        PlayerPool.Clear();
+    }
+
+    public static GameObject Ground()
+    {
+        var ground = new GameObject("Ground");
+        var box = ground.AddComponent<BoxCollider>();
+        box.size = new Vector3(250, 1, 250);
+        box.center = new Vector3(0, -0.5f, 0);
+        return ground;
+    }
+
+    /// <summary>A swallowable object standing on the ground; the first four letters of its name are its score key.</summary>
+    public static BaseBuilding Building(string name, float width, float height, Vector3 at)
+    {
+        var obj = new GameObject(name);
+        obj.transform.position = at;
+        var box = obj.AddComponent<BoxCollider>();
+        box.size = new Vector3(width, height, width);
+        box.center = new Vector3(0, height / 2, 0);
+        return obj.AddComponent<BaseBuilding>();
     }
 
     public static FollowCamera CameraRig()

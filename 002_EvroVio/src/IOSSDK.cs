@@ -164,23 +164,28 @@ public class IOSSDK : ISDK
     
     #endregion
 
+    private static ReceiveMsgHandler p1;
+    private static ReceiveEmojiHandler p2;
+    private static RestartHandler p3;
+
     /// <summary>
     /// Hands native code one function pointer per event kind; no data arrives from native until
     /// these three calls have run.
     /// </summary>
     public IOSSDK()
     {
-        // The delegates are locals, but their targets are static methods tagged
-        // MonoPInvokeCallback, which is what lets AOT builds call them from native code.
-        var p1 = new ReceiveMsgHandler(recevieMsgHandler);
+        // The delegates are kept in static fields, or the GC could collect them while native code
+        // holds their pointers; their targets are static methods tagged MonoPInvokeCallback, which
+        // is what lets AOT builds call them from native code.
+        p1 = new ReceiveMsgHandler(recevieMsgHandler);
         var intp1 = Marshal.GetFunctionPointerForDelegate(p1);
         initNetMsgCallback(intp1);
 
-        var p2 = new ReceiveEmojiHandler(recevieEmojiHandler);
+        p2 = new ReceiveEmojiHandler(recevieEmojiHandler);
         var intp2 = Marshal.GetFunctionPointerForDelegate(p2);
         initEmojiCallback(intp2);
         
-        var p3 = new RestartHandler(restartHandler);
+        p3 = new RestartHandler(restartHandler);
         var intp3 = Marshal.GetFunctionPointerForDelegate(p3);
         initRestartHandler(intp3);
     }

@@ -1,4 +1,3 @@
-using StateData;
 using UnityEngine;
 
 /// <summary>该类用于处理关闭游戏窗口的回调。</summary>

@@ -1,6 +1,5 @@
 using System;
 using EvroVio.Net;
-using StateData;
 using UnityEngine;
 
 /// <summary>平台网络SDK</summary>

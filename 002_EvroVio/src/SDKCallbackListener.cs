@@ -1,7 +1,6 @@
 using System;
 using EvroVio.Api;
 using EvroVio.Net;
-using StateData;
 using UnityEngine;
 
 public class SDKCallbackListener : AndroidJavaProxy

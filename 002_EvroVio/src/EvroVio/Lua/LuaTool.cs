@@ -33,14 +33,14 @@ namespace EvroVio.Lua
 
         public static LuaTable AddLuaScript(this GameObject obj, string scriptName)
         {
-            LuaComponent luaComponent = obj.AddComponent<LuaComponent>();
+            LuaBehaviour luaComponent = obj.AddComponent<LuaBehaviour>();
             luaComponent.RegisterToLuaTable(scriptName);
             return luaComponent.LuaScript;
         }
 
         public static LuaTable AddLuaCollision(this GameObject obj, string scriptName)
         {
-            LuaCollision luaComponent = obj.AddComponent<LuaCollision>();
+            LuaBehaviour luaComponent = obj.AddComponent<LuaBehaviour>();
             luaComponent.RegisterToLuaTable(scriptName);
             return luaComponent.LuaScript;
         }
@@ -72,7 +72,7 @@ namespace EvroVio.Lua
 
         public static LuaTable GetLuaCollision(this GameObject obj, string scriptName)
         {
-            LuaCollision[] luaComponents = obj.GetComponents<LuaCollision>();
+            LuaBehaviour[] luaComponents = obj.GetComponents<LuaBehaviour>();
             foreach (var item in luaComponents)
             {
                 if (item.LuaScriptName == scriptName)
@@ -101,7 +101,7 @@ namespace EvroVio.Lua
 
         public static LuaTable GetLuaScript(this GameObject obj, string scriptName)
         {
-            LuaComponent[] luaComponents = obj.GetComponents<LuaComponent>();
+            LuaBehaviour[] luaComponents = obj.GetComponents<LuaBehaviour>();
             foreach (var item in luaComponents)
             {
                 if (item.LuaScriptName == scriptName)

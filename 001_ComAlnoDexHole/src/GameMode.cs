@@ -1,0 +1,7 @@
+namespace Com.AlnoDex.Hole
+{
+    public enum GameMode
+    {
+        KillAnotherOne = 1
+    }
+}

@@ -1,0 +1,6 @@
+namespace EvroVio.UI
+{
+    public class UiMediator : BaseBehaviour
+    {
+    }
+}
