@@ -100,6 +100,12 @@ namespace UnityEngine
         public static int touchCount => _touch == null ? 0 : 1;
         public static Touch GetTouch(int index) => _touch.Value;
 
+        internal static void Reset()
+        {
+            pointer = null;
+            _touch = null;
+        }
+
         internal static void Update()
         {
             bool held = _touch != null && _touch.Value.phase != TouchPhase.Ended;
@@ -174,9 +180,7 @@ namespace UnityEngine
             Application.Reset();
             Application.platform = RuntimePlatform.LinuxPlayer;
             Debug.unityLogger.logEnabled = true;
-            Input.pointer = null;
-            Input.Update();
-            Input.Update();
+            Input.Reset();
             Mouse(null, false);
             DispatchMouse();
         }
