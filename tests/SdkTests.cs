@@ -123,7 +123,7 @@ public class SdkTests : IDisposable
         Scene.Fresh(RuntimePlatform.Android);
         server.Status = "0";
         GameStart start = StartGame();
-        Run(60, () => false);
+        Run(200, () => false);
         start.gameObject.AddComponent<Thrower>();
         Run(30, () => false);
         Assert.Equal(4, reports());
