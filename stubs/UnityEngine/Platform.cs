@@ -136,7 +136,7 @@ namespace UnityEngine
     /// <summary>The host's side of the engine stand-in; not part of Unity's API.</summary>
     public static class EngineHost
     {
-        private static GameObject _over, _pressedOn;
+        private static GameObject _over, _lastOver, _pressedOn;
         private static bool _pressed, _wasPressed;
 
         /// <summary>How many times the device was asked to vibrate.</summary>
@@ -181,11 +181,9 @@ namespace UnityEngine
             Application.platform = RuntimePlatform.LinuxPlayer;
             Debug.unityLogger.logEnabled = true;
             Input.Reset();
-            Mouse(null, false);
-            DispatchMouse();
+            _over = _lastOver = _pressedOn = null;
+            _pressed = _wasPressed = false;
         }
-
-        private static GameObject _lastOver;
 
         internal static void DispatchMouse()
         {
