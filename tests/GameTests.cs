@@ -252,9 +252,7 @@ public class GameTests
     [Fact]
     public void Cars_spawn_every_six_seconds_up_to_ten_and_drive_the_path()
     {
-        Scene.Fresh();
-        ConfigMgr.Init();
-        PathNodes path = Path();
+        PathNodes path = Road();
         var spawner = path.gameObject.AddComponent<CarSpawner>();
         spawner.Path = path;
         EngineHost.Run(6.5f, 0.1f);
@@ -269,9 +267,7 @@ public class GameTests
     [Fact]
     public void Pedestrians_walk_or_run_the_path()
     {
-        Scene.Fresh();
-        ConfigMgr.Init();
-        PathNodes path = Path();
+        PathNodes path = Road();
         var spawner = path.gameObject.AddComponent<NpcSpawner>();
         spawner.Path = path;
         EngineHost.Run(8, 0.1f);
@@ -284,9 +280,7 @@ public class GameTests
     [Fact]
     public void Car_trigger_stops_the_car_and_lets_it_go_when_something_comes_in()
     {
-        Scene.Fresh();
-        ConfigMgr.Init();
-        PathNodes path = Path();
+        PathNodes path = Road();
         BaseBuilding car = Scene.Building("3004", 2, 1.5f, path.Nodes[0].position);
         var mover = car.gameObject.AddComponent<MoveController>();
         mover.Path = path;
@@ -319,8 +313,11 @@ public class GameTests
         Assert.Equal(Color.red, particles.main.startColor.color);
     }
 
-    private static PathNodes Path()
+    /// <summary>A fresh scene with the config loaded and a three-node path.</summary>
+    private static PathNodes Road()
     {
+        Scene.Fresh();
+        ConfigMgr.Init();
         var path = new GameObject("Path");
         path.transform.position = new Vector3(0, 0, 20);
         foreach (var at in new[] { new Vector3(-40, 0, 0), new Vector3(40, 0, 0), new Vector3(40, 0, 40) })
