@@ -21,7 +21,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Config_loads_the_four_tables_and_the_names()
+    public void ConfigLoadsTheFourTablesAndTheNames()
     {
         ConfigMgr.Init();
         Assert.Equal("2", ConfigMgr.ScoreConfig["3004"][3]);
@@ -33,7 +33,7 @@ public class GameTests
     }
 
     [Fact]
-    public void CSV_skips_two_headers_and_blank_lines_and_keeps_the_first_of_a_repeated_key()
+    public void CsvSkipsTwoHeadersAndBlankLinesAndKeepsTheFirstOfARepeatedKey()
     {
         var table = CSVHelper.Read("Config/repeated");
         Assert.Equal(new[] { "a", "b" }, table.Keys);
@@ -41,7 +41,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Match_start_makes_each_hole_on_its_own_layer_with_its_skin_name_and_the_camera_on_the_player()
+    public void MatchStartMakesEachHoleOnItsOwnLayerWithItsSkinNameAndTheCameraOnThePlayer()
     {
         Player player = Match();
         var holes = PlayerPool.GetPlayers();
@@ -62,7 +62,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Building_takes_its_size_and_score_falls_and_pays_the_hole_that_touched_it()
+    public void BuildingTakesItsSizeAndScoreFallsAndPaysTheHoleThatTouchedIt()
     {
         Player player = Match();
         BaseBuilding house = Scene.Building("1001_House", 3, 4, new Vector3(60, 0, 60));
@@ -80,7 +80,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Hole_swallows_what_fits_and_only_tips_what_does_not()
+    public void HoleSwallowsWhatFitsAndOnlyTipsWhatDoesNot()
     {
         Player player = Match();
         BaseBuilding bin = Scene.Building("1000_Bin", 1.5f, 1, new Vector3(0.5f, 0, 0));
@@ -95,7 +95,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Hole_releases_what_leaves_it_and_a_dead_hole_hands_objects_back()
+    public void HoleReleasesWhatLeavesItAndADeadHoleHandsObjectsBack()
     {
         Player player = Match();
         BaseBuilding bin = Scene.Building("1000_Bin", 1.5f, 1, new Vector3(0.5f, 0, 0));
@@ -115,7 +115,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Score_fills_the_bar_and_levels_up_radius_speed_model_and_camera()
+    public void ScoreFillsTheBarAndLevelsUpRadiusSpeedModelAndCamera()
     {
         Player player = Match();
         int levelUps = 0, added = 0;
@@ -134,7 +134,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Player_does_not_level_up_while_movement_is_blocked()
+    public void PlayerDoesNotLevelUpWhileMovementIsBlocked()
     {
         Player player = Match();
         SceneMgr.IsCanMove = false;
@@ -143,7 +143,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Bigger_hole_swallows_a_smaller_one_which_comes_back_after_five_seconds()
+    public void BiggerHoleSwallowsASmallerOneWhichComesBackAfterFiveSeconds()
     {
         Player player = Match();
         BaseHole ai = PlayerPool.GetPlayers()[1];
@@ -166,7 +166,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Killed_player_sees_the_countdown_until_it_comes_back()
+    public void KilledPlayerSeesTheCountdownUntilItComesBack()
     {
         Player player = Match();
         BaseHole ai = PlayerPool.GetPlayers()[1];
@@ -186,7 +186,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Joystick_turns_the_arrow_always_and_moves_the_player_when_allowed()
+    public void JoystickTurnsTheArrowAlwaysAndMovesThePlayerWhenAllowed()
     {
         Player player = Match();
         SceneMgr.IsCanMove = false;
@@ -205,7 +205,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Every_hole_is_kept_inside_the_boundary()
+    public void EveryHoleIsKeptInsideTheBoundary()
     {
         Match();
         BaseHole ai = PlayerPool.GetPlayers()[2];
@@ -215,7 +215,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Hole_wears_its_skin_colour_name_and_crown()
+    public void HoleWearsItsSkinColourNameAndCrown()
     {
         Match();
         BaseHole ai = PlayerPool.GetPlayers()[1];
@@ -230,7 +230,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Camera_rig_settings_and_the_mobile_shader()
+    public void CameraRigSettingsAndTheMobileShader()
     {
         Scene.Fresh(RuntimePlatform.Android);
         FollowCamera rig = Scene.CameraRig();
@@ -250,7 +250,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Cars_spawn_every_six_seconds_up_to_ten_and_drive_the_path()
+    public void CarsSpawnEverySixSecondsUpToTenAndDriveThePath()
     {
         PathNodes path = Road();
         var spawner = path.gameObject.AddComponent<CarSpawner>();
@@ -265,7 +265,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Pedestrians_walk_or_run_the_path()
+    public void PedestriansWalkOrRunThePath()
     {
         PathNodes path = Road();
         var spawner = path.gameObject.AddComponent<NpcSpawner>();
@@ -278,7 +278,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Car_trigger_stops_the_car_and_lets_it_go_when_something_comes_in()
+    public void CarTriggerStopsTheCarAndLetsItGoWhenSomethingComesIn()
     {
         PathNodes path = Road();
         BaseBuilding car = Scene.Building("3004", 2, 1.5f, path.Nodes[0].position);
@@ -301,7 +301,7 @@ public class GameTests
     }
 
     [Fact]
-    public void Space_scripts_make_the_test_object_and_colour_the_particles()
+    public void SpaceScriptsMakeTheTestObjectAndColourTheParticles()
     {
         Scene.Fresh();
         var obj = new GameObject("Space");

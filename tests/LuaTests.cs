@@ -130,7 +130,9 @@ public class LuaTests
         Assert.Equal(new Vector3(1, 2, 3), go.transform.position);
         LuaTool.SetLocalPos(id, 0, 1, 0);
         Assert.Equal(new Vector3(1, 1, 0), go.transform.position);
+        Assert.Null(go.GetComponentEx(typeof(BoxCollider)));
         Assert.Same(go.AddComponentEx(typeof(BoxCollider)), go.AddComponentEx(typeof(BoxCollider)));
+        Assert.Same(go.GetComponent<BoxCollider>(), go.GetComponentEx(typeof(BoxCollider)));
 
         SkinnedMeshRenderer Part(int vertices)
         {

@@ -33,7 +33,7 @@ public class SdkTests : IDisposable
         new[] { "UploadSingleInfo|g1|{}", "setGameJsonData(g1,{})", "UploadSingleInfo(g1,{})" },
         new[] { "ShowAds|end|video", "showAdsWithScene(end)", "ShowAds(end,video)" },
         new[] { "HideAds|end", "hideWithScene(end)", "HideAds(end)" },
-        new[] { "CanShowAds|end", "canShowAds(end)=False", "CanShowAds(end)=False" },
+        new[] { "CanShowAds|end", "canShowAds(end)=True", "CanShowAds(end)=True" },
         new[] { "GetAdsConfig", "getAdsConfig()=3", "GetAdsConfig()=3" },
         new[] { "ShareQqByCipher|u1|g1|r1", "shareQqByCipher(activity,u1,g1,r1)", "ShareQqByCipher(u1,g1,r1)" },
         new[] { "ShareWechatByCipher|u1|g1|r1", "shareWechatByCipher(activity,u1,g1,r1)", "ShareWechatByCipher(u1,g1,r1)" },
@@ -130,6 +130,21 @@ public class SdkTests : IDisposable
     }
 
     [Fact]
+    public void WithoutGameDataExceptionsAreCountedAndNothingIsSent()
+    {
+        Scene.Fresh(RuntimePlatform.Android);
+        AndroidHost.Reset();
+        Scene.CameraRig();
+        var thrown = new System.Collections.Generic.List<string>();
+        Application.logMessageReceived += (message, stack, type) => { if (type == LogType.Exception) thrown.Add(message); };
+        new GameObject("GameStart").AddComponent<GameStart>().gameObject.AddComponent<Thrower>();
+        Run(30, () => false);
+        Assert.Null(SDKHandler.Instance.GetGameInfo());
+        Assert.Equal(new[] { "InvalidOperationException: boom" }, thrown.Distinct());
+        Assert.Empty(server.Reports);
+    }
+
+    [Fact]
     public void GameInfoComesFromTheHostsGameDataAndIsNullWithoutSdk()
     {
         Scene.Fresh();
@@ -202,9 +217,9 @@ public class SdkTests : IDisposable
     {
         Scene.Fresh(platform);
         HostData();
-        foreach (var (key, value) in new (string, object)[] { ("GetExternStorageDir", "/sd"), ("GetNetSpeed", 42), ("GetOtherTalkState", true), ("GetNetState", true), ("HasBangs", true), ("getStatusBarHeight", 24), ("getAdsConfig", 3) })
+        foreach (var (key, value) in new (string, object)[] { ("GetExternStorageDir", "/sd"), ("GetNetSpeed", 42), ("GetOtherTalkState", true), ("GetNetState", true), ("HasBangs", true), ("getStatusBarHeight", 24), ("getAdsConfig", 3), ("canShowAds", true) })
             AndroidHost.Settings[key] = value;
-        foreach (string[] pair in "GetNetSpeed=42 GetOtherTalkState=1 InitNetState=1 HasBangs=1 GetStatusBarHeight=24 GetAdsConfig=3".Split(' ').Select(s => s.Split('=')))
+        foreach (string[] pair in "GetNetSpeed=42 GetOtherTalkState=1 InitNetState=1 HasBangs=1 GetStatusBarHeight=24 GetAdsConfig=3 CanShowAds=1".Split(' ').Select(s => s.Split('=')))
             IOSHost.Set("Elravex_" + pair[0], pair[1]);
         SDKHandler.Instance.Init();
         Func<string[]> calls = () => platform == RuntimePlatform.Android ? AndroidHost.Calls.ToArray() : IOSHost.Calls;

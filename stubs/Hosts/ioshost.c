@@ -1,5 +1,5 @@
 /* Stand-in for the iOS host app: the native side of IOSSDK's DllImport("__Internal"), built with gcc.
-   Records each call as "name(arg,...)" and answers from settings keyed by function name; no ads. */
+   Records each call as "name(arg,...)" and answers from settings keyed by function name; unset, no ads. */
 #include <stdarg.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -96,7 +96,7 @@ void Elravex_SendNetMsg(const void *d, int len)
 
 void Elravex_SendEmojiData(S e, S t) { R("%s,%s", e, t); if (emoji) emoji(e); }
 void Elravex_SetFollowState(S u, int s) { R("%s,%d", u, s); }
-int Elravex_CanShowAds(S n) { R("%s", n); return 0; }
+int Elravex_CanShowAds(S n) { R("%s", n); return atoi(get(__func__)); }
 void Elravex_InviteGame(S a, S b, S c, S d, S e) { R("%s,%s,%s,%s,%s", a, b, c, d, e); }
 
 V1(Elravex_OpenExitWindow) V2(Elravex_ExitGame) INT(Elravex_GetNetSpeed) V1(Elravex_ShowUserInfo)

@@ -97,8 +97,8 @@ namespace UnityEngine
         public int[] triangles = new int[0];
         public int subMeshCount = 1;
 
-        /// <summary>Appends each mesh's vertices and triangles; unmerged, each part counts as its own sub-mesh.</summary>
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true)
+        /// <summary>Appends each mesh's vertices and triangles, applying no matrices; unmerged, each part counts as its own sub-mesh.</summary>
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
         {
             var verts = new List<Vector3>();
             var tris = new List<int>();
@@ -164,6 +164,6 @@ namespace UnityEngine
     public static class JsonUtility
     {
         private static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
-        public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, Options);
+        public static T FromJson<T>(string json) => string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, Options);
     }
 }

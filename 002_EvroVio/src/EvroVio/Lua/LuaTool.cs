@@ -313,7 +313,7 @@ namespace EvroVio.Lua
 
         public static Component GetComponentEx(this GameObject gameObject, Type type)
         {
-            return null;
+            return gameObject.GetComponent(type);
         }
 
         public static void CombineSkinnedMesh(SkinnedMeshRenderer skinnedMeshRenderer, SkinnedMeshRenderer[] childSkinnedMeshRenderers, Transform rootBone)

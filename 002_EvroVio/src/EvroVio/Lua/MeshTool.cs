@@ -6,7 +6,8 @@ namespace EvroVio.Lua
     public static class MeshTool
     {
         /// <summary>
-        /// Each part stays its own sub-mesh, so the target's materials line up with the parts.
+        /// Each part stays its own sub-mesh, so the target's materials line up with the parts; no
+        /// matrices are applied, as the bones place the skinned parts.
         /// </summary>
         public static void CombineSkinnedMesh(SkinnedMeshRenderer target, SkinnedMeshRenderer[] parts, Transform rootBone)
         {
@@ -20,7 +21,7 @@ namespace EvroVio.Lua
                 materials.AddRange(part.sharedMaterials);
             }
             Mesh mesh = new Mesh();
-            mesh.CombineMeshes(combine.ToArray(), false);
+            mesh.CombineMeshes(combine.ToArray(), false, false);
             target.sharedMesh = mesh;
             target.bones = bones.ToArray();
             target.sharedMaterials = materials.ToArray();
