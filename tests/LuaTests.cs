@@ -157,7 +157,7 @@ public class LuaTests
         object[] r = LuaManager.Instance.GetLuaEnv().DoString(@"local L, H = CS.EvroVio.LoadType, CS.MoreMountains.NiceVibrations.HapticTypes
 local function err(t, v) return select(2, pcall(t.__CastFrom, v)) end
 return L.AssetBundle, L.__CastFrom(0), L.__CastFrom('AssetBundle'), H.HeavyImpact, H.__CastFrom(3), H.__CastFrom('Success'),
-    err(L, 'x'), err(L, {}), err(H, 'x'), err(H, true)");
+    err(L, 'x'), err(L, {}), err(H, 'x'), err(H, true), CS.UnityEngine.GameObject('After').name");
         Assert.Equal(new object[]
         {
             LoadType.AssetBundle, LoadType.Resources, LoadType.AssetBundle, HapticTypes.HeavyImpact, HapticTypes.Failure, HapticTypes.Success,
@@ -165,7 +165,51 @@ return L.AssetBundle, L.__CastFrom(0), L.__CastFrom('AssetBundle'), H.HeavyImpac
             "invalid lua type for EvroVio.LoadType! Expect number or string, got + LUA_TTABLE",
             "invalid string for MoreMountains.NiceVibrations.HapticTypes!",
             "invalid lua type for MoreMountains.NiceVibrations.HapticTypes! Expect number or string, got + LUA_TBOOLEAN",
+            "After",
         }, r);
+    }
+
+    [Fact]
+    public void LuaTablesReachCSharpAsTablesAndArrays()
+    {
+        Scene.Fresh();
+        var go = new GameObject("Go");
+        var run = (LuaFunction)LuaManager.Instance.GetLuaEnv().DoString(@"return function(go, other)
+    local t = {speed = 2}
+    function t.Update() t.n = (t.n or 0) + t.speed end
+    return CS.EvroVio.Lua.LuaTool.AddTableComponentEx(go, 'Mover', t) == t, t, other:RunLuaTable('Other', {}), CS.EvroVio.UI.UiPanel.NewPanel('Menu', {'hi'})
+end")[0];
+        object[] r = run.Call(go, go.AddComponent<LuaScriptBehaviour>());
+        EngineHost.Step(0.1f);
+        Assert.Equal(true, r[0]);
+        Assert.Equal((go, 2L), (((LuaTable)r[1])["gameObject"], ((LuaTable)r[1])["n"]));
+        Assert.Same(go, ((LuaTable)r[2])["gameObject"]);
+        Assert.Equal(new object[] { "hi" }, ((UiPanel)r[3]).Args);
+    }
+
+    [Fact]
+    public void CSharpErrorsComeBackToPcallAndTheScriptGoesOn()
+    {
+        Scene.Fresh();
+        LuaTable t = LuaTool.CreateLuaTable();
+        t.Set("Boom", new System.Action(() => throw new System.InvalidOperationException("boom")));
+        var run = (LuaFunction)LuaManager.Instance.GetLuaEnv().DoString(@"return function(t)
+    local _, boom = pcall(t.Boom)
+    local _, missing = pcall(CS.EvroVio.Lua.LuaTool.AddLuaComponent, CS.UnityEngine.GameObject('Go'), 'Spiner')
+    return boom, missing, CS.UnityEngine.GameObject('After').name
+end")[0];
+        Assert.Equal(new object[] { "InvalidOperationException: boom", "FileNotFoundException: no lua script Lua/Spiner.lua", "After" }, run.Call(t));
+    }
+
+    [Fact]
+    public void CSharpFaultUnderLuaIsLoggedWithItsOwnTypeAndMessage()
+    {
+        Scene.Fresh();
+        List<string> logs = Logs();
+        var spin = (LuaTable)LuaManager.Instance.GetLuaEnv().DoString("return {Update = function() CS.EvroVio.Lua.LuaTool.AddLuaComponent(CS.UnityEngine.GameObject('Go'), 'Spiner') end}")[0];
+        new GameObject("Spin").AddComponent<LuaScriptBehaviour>().RunLuaTable("Spin", spin);
+        EngineHost.Step(0.1f);
+        Assert.Equal(new[] { "Exception LuaException: FileNotFoundException: no lua script Lua/Spiner.lua" }, logs);
     }
 
     [Fact]

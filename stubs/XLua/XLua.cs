@@ -1,5 +1,8 @@
 // Stand-in for XLua (Tencent's Lua binding for Unity), handed on to NLua/KeraLua (real Lua 5.4): LuaEnv,
-// LuaTable, LuaFunction, the CS namespace, and the registration and raw calls the generated wraps use.
+// LuaTable, LuaFunction, LuaException, the CS namespace, and the registration and raw calls the generated wraps use.
+// Its own C functions never raise (a longjmp across .NET frames, which .NET on Linux does not survive): they
+// answer true and the results, or false and the error, and a Lua guard raises it. NLua's method calls go
+// through the same guard, and a Lua table given to a method arrives as XLua does it (LuaTable, or an array).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,9 +17,17 @@ namespace XLua
     {
         // CS.a.b.C: a class table the wraps registered, else the type (NLua's luanet), else a namespace table.
         private const string Init = @"
-local reg, asm, load = {}, xlua_asm, load
-xlua_asm = nil
-debug.getregistry().xlua_cs = reg
+local reg, asm, call, load = {}, xlua_asm, xlua_call, load
+xlua_asm, xlua_call = nil, nil
+local registry = debug.getregistry()
+registry.xlua_cs = reg
+local function raise(ok, ...)
+    if ok then return ... end
+    error((...), 0)
+end
+local function guard(f) return function(...) return raise(f(...)) end end
+registry.xlua_guard = guard
+registry.luaNet_function.__call = guard(call)
 local function ns(path)
     return setmetatable({}, {__index = function(t, k)
         local full = path and path .. '.' .. k or k
@@ -42,6 +53,10 @@ end";
         {
             lua.State.Encoding = System.Text.Encoding.UTF8;
             lua.RegisterFunction("xlua_asm", typeof(LuaEnv).GetMethod(nameof(AssemblyOf), BindingFlags.Static | BindingFlags.NonPublic));
+            KeraLua.LuaFunction call = CallMethod;
+            Keep(lua, call);
+            lua.State.PushCFunction(call);
+            lua.State.SetGlobal("xlua_call");
             run = (NLua.LuaFunction)lua.DoString(Init, "xlua")[0];
             ObjectTranslatorPool.Instance.map[L] = new ObjectTranslator(lua);
         }
@@ -50,20 +65,45 @@ end";
             AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetType(name) != null)?.GetName().Name;
 
         public object[] DoString(string chunk, string chunkName = "chunk", LuaTable env = null) =>
-            run.Call(chunk, chunkName, env)?.Select(v => Wrap(v, lua)).ToArray();
+            Run(() => run.Call(chunk, chunkName, env)?.Select(v => Wrap(v, lua)).ToArray());
 
-        /// <summary>A Lua value as a C# value of type t: tables and functions wrapped, a table as object[], numbers converted.</summary>
+        /// <summary>A Lua error comes out as XLua's LuaException, a C# exception's named by its type and message.</summary>
+        internal static T Run<T>(Func<T> call)
+        {
+            try
+            {
+                return call();
+            }
+            catch (NLua.Exceptions.LuaScriptException e)
+            {
+                throw new LuaException(Describe(e));
+            }
+        }
+
+        private static string Describe(Exception e) => e switch
+        {
+            NLua.Exceptions.LuaScriptException s => s.IsNetException ? Describe(s.InnerException) : s.Message,
+            TargetInvocationException t => Describe(t.InnerException),
+            _ => e.GetType().Name + ": " + e.Message,
+        };
+
+        /// <summary>
+        /// A Lua value as a C# value of type t: tables and functions wrapped, a table as an array of its items,
+        /// numbers converted.
+        /// </summary>
         internal static object Cast(object v, Type t, NLua.Lua lua)
         {
             v = Wrap(v, lua);
-            if (v is LuaTable table && t == typeof(object[]))
+            if (v is LuaTable table && t.IsArray)
             {
                 var items = new List<object>();
                 for (long i = 1; table[i] != null; i++)
-                    items.Add(table[i]);
-                return items.ToArray();
+                    items.Add(Cast(table[i], t.GetElementType(), lua));
+                Array array = Array.CreateInstance(t.GetElementType(), items.Count);
+                Array.Copy(items.ToArray(), array, items.Count);
+                return array;
             }
-            return v is IConvertible && t.IsPrimitive ? Convert.ChangeType(v, t) : v;
+            return v is IConvertible && !(v is string) && t.IsPrimitive ? Convert.ChangeType(v, t) : v;
         }
 
         /// <summary>Pushes d as a Lua function; a C# exception becomes a Lua error.</summary>
@@ -73,29 +113,107 @@ end";
             ParameterInfo[] ps = invoke.GetParameters();
             KeraLua.LuaFunction f = L =>
             {
-                string error;
+                KeraLua.Lua s = KeraLua.Lua.FromIntPtr(L);
+                int n;
                 try
                 {
-                    var args = new object[ps.Length];
-                    for (int i = 0; i < ps.Length; i++)
-                    {
-                        lua.State.PushCopy(i + 1);
-                        args[i] = Cast(lua.Pop(), ps[i].ParameterType, lua);
-                    }
+                    object[] args = ps.Select((p, i) => Cast(Arg(lua, s, i + 1), p.ParameterType, lua)).ToArray();
                     object result = d.DynamicInvoke(args);
-                    if (invoke.ReturnType == typeof(void))
-                        return 0;
-                    lua.Push(result);
-                    return 1;
+                    n = invoke.ReturnType == typeof(void) ? 0 : Push(lua, s, result);
                 }
                 catch (Exception e)
                 {
-                    error = (e.InnerException ?? e).Message;
+                    n = LuaDLL.Lua.luaL_error(L, Describe(e));
                 }
-                return LuaDLL.Lua.luaL_error(L, error);
+                return Answer(s, n);
             };
+            PushGuarded(lua, lua.State, f);
+        }
+
+        /// <summary>Pushes f behind the Lua guard that raises the errors it hands back.</summary>
+        internal static void PushGuarded(NLua.Lua lua, KeraLua.Lua s, KeraLua.LuaFunction f)
+        {
             Keep(lua, f);
-            lua.State.PushCFunction(f);
+            s.GetField(LuaRegistry.Index, "xlua_guard");
+            s.PushCFunction(f);
+            s.Call(1, 1);
+        }
+
+        /// <summary>Puts true below a C function's n results; luaL_error's -2 has left false and the error instead.</summary>
+        internal static int Answer(KeraLua.Lua s, int n)
+        {
+            if (n < 0)
+                return -n;
+            s.PushBoolean(true);
+            s.Insert(-n - 1);
+            return n + 1;
+        }
+
+        private static object Arg(NLua.Lua lua, KeraLua.Lua s, int index)
+        {
+            s.PushCopy(index);
+            if (s.Handle != lua.State.Handle)
+                s.XMove(lua.State, 1);
+            return Wrap(lua.Pop(), lua);
+        }
+
+        private static int Push(NLua.Lua lua, KeraLua.Lua s, object value)
+        {
+            lua.Push(value);
+            if (s.Handle != lua.State.Handle)
+                lua.State.XMove(s, 1);
+            return 1;
+        }
+
+        private static readonly Type MethodWrapper = typeof(NLua.Lua).Assembly.GetType("NLua.Method.LuaMethodWrapper");
+
+        private static T Field<T>(object wrapper, string name) =>
+            (T)MethodWrapper.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(wrapper);
+
+        /// <summary>
+        /// The __call of NLua's method objects: (method, args...). With a Lua table among the arguments, the first
+        /// overload that takes them as XLua would is called here; else NLua calls it.
+        /// </summary>
+        private int CallMethod(IntPtr L)
+        {
+            KeraLua.Lua s = KeraLua.Lua.FromIntPtr(L);
+            int n;
+            try
+            {
+                var nlua = (KeraLua.LuaFunction)Arg(lua, s, 1);
+                s.Remove(1);
+                bool table = Enumerable.Range(1, s.GetTop()).Any(i => s.Type(i) == LuaType.Table);
+                n = (table ? TableCall(s, nlua.Target) : null) ?? nlua(L);
+                if (n == 1 && Arg(lua, s, -1) is Exception e)
+                    n = LuaDLL.Lua.luaL_error(L, Describe(e));
+            }
+            catch (Exception e)
+            {
+                n = LuaDLL.Lua.luaL_error(L, Describe(e));
+            }
+            return Answer(s, n);
+        }
+
+        private int? TableCall(KeraLua.Lua s, object wrapper)
+        {
+            object self = Field<object>(wrapper, "_target");
+            int first = 1;
+            if (self == null && !Field<bool>(wrapper, "_isStatic"))
+                self = Arg(lua, s, first++);
+            object[] given = Enumerable.Range(first, s.GetTop() - first + 1).Select(i => Arg(lua, s, i)).ToArray();
+            MethodBase one = Field<MethodBase>(wrapper, "_method");
+            foreach (MethodInfo method in one != null ? new[] { one } : Field<MethodInfo[]>(wrapper, "_members"))
+            {
+                ParameterInfo[] ps = method.GetParameters();
+                if (method.ContainsGenericParameters || ps.Length != given.Length)
+                    continue;
+                object[] args = ps.Select((p, i) => Cast(given[i], p.ParameterType, lua)).ToArray();
+                if (ps.Where((p, i) => args[i] == null ? p.ParameterType.IsValueType : !p.ParameterType.IsInstanceOfType(args[i])).Any())
+                    continue;
+                object result = method.Invoke(self, args);
+                return method.ReturnType == typeof(void) ? 0 : Push(lua, s, result);
+            }
+            return null;
         }
 
         internal static void Keep(NLua.Lua lua, KeraLua.LuaFunction f) => Alive.GetOrCreateValue(lua).Add(f);
@@ -156,7 +274,12 @@ end";
         public LuaFunction(int reference, NLua.Lua lua) : base(reference, lua) { }
 
         public new object[] Call(params object[] args) =>
-            TryGet(out NLua.Lua lua) ? base.Call(args)?.Select(v => LuaEnv.Wrap(v, lua)).ToArray() : null;
+            TryGet(out NLua.Lua lua) ? LuaEnv.Run(() => base.Call(args)?.Select(v => LuaEnv.Wrap(v, lua)).ToArray()) : null;
+    }
+
+    public class LuaException : Exception
+    {
+        public LuaException(string message) : base(message) { }
     }
 
     public class ObjectTranslator
@@ -207,10 +330,9 @@ end";
 
         public static void RegisterFunc(IntPtr L, int idx, string name, lua_CSFunction func)
         {
-            var f = new KeraLua.LuaFunction(func);
-            LuaEnv.Keep(ObjectTranslatorPool.Instance.Find(L).lua, f);
+            NLua.Lua lua = ObjectTranslatorPool.Instance.Find(L).lua;
             KeraLua.Lua s = KeraLua.Lua.FromIntPtr(L);
-            s.PushCFunction(f);
+            LuaEnv.PushGuarded(lua, s, l => LuaEnv.Answer(KeraLua.Lua.FromIntPtr(l), func(l)));
             s.SetField(idx < 0 ? idx - 1 : idx, name);
         }
 
@@ -235,12 +357,17 @@ namespace XLua.LuaDLL
         public static LuaTypes lua_type(IntPtr L, int index) => (LuaTypes)KeraLua.Lua.FromIntPtr(L).Type(index);
         public static long xlua_tointeger(IntPtr L, int index) => KeraLua.Lua.FromIntPtr(L).ToInteger(index);
         public static bool xlua_is_eq_str(IntPtr L, int index, string str) => KeraLua.Lua.FromIntPtr(L).ToString(index, false) == str;
-        /// <summary>Raises the error in Lua (a longjmp out of the calling C function); it does not return.</summary>
+        /// <summary>
+        /// Hands the error back instead of raising it here: leaves false and the message as the only values and
+        /// returns -2, which the function's guard turns into a Lua error.
+        /// </summary>
         public static int luaL_error(IntPtr L, string message)
         {
             KeraLua.Lua s = KeraLua.Lua.FromIntPtr(L);
+            s.SetTop(0);
+            s.PushBoolean(false);
             s.PushString(message);
-            return s.Error();
+            return -2;
         }
     }
 }
