@@ -184,7 +184,8 @@ end";
                 s.Remove(1);
                 bool table = Enumerable.Range(1, s.GetTop()).Any(i => s.Type(i) == LuaType.Table);
                 n = (table ? TableCall(s, nlua.Target) : null) ?? nlua(L);
-                if (n == 1 && Arg(lua, s, -1) is Exception e)
+                // NLua answers a failed call with its exception object, a userdata; other results are not read back.
+                if (n == 1 && s.Type(-1) == LuaType.UserData && Arg(lua, s, -1) is Exception e)
                     n = LuaDLL.Lua.luaL_error(L, Describe(e));
             }
             catch (Exception e)
