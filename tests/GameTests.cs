@@ -98,13 +98,28 @@ public class GameTests
     public void HoleReleasesWhatLeavesItAndADeadHoleHandsObjectsBack()
     {
         Player player = Match();
+        // A cart whose mover started, away from the hole, before it was made swallowable, so the
+        // mover added the Rigidbody.
+        player.transform.position = new Vector3(20, 0, 0);
+        var stop = new GameObject("Stop");
+        stop.transform.position = new Vector3(-1, 0, 0);
+        new GameObject("Node").transform.SetParent(stop.transform, false);
+        var cart = new GameObject("Cart");
+        cart.transform.position = stop.transform.position;
+        cart.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
+        var mover = cart.AddComponent<MoveController>();
+        mover.Path = stop.AddComponent<PathNodes>();
+        EngineHost.Step(0.01f);
+        cart.AddComponent<BaseBuilding>();
+        player.transform.position = Vector3.zero;
         BaseBuilding bin = Scene.Building("1000_Bin", 1.5f, 1, new Vector3(0.5f, 0, 0));
         EngineHost.Step(0.01f);
         EngineHost.Step(0.01f);
-        Assert.Equal(player.Layer, bin.gameObject.layer);
+        Assert.Equal((player.Layer, player.Layer), (bin.gameObject.layer, cart.layer));
         player.transform.position = new Vector3(20, 0, 0);
         EngineHost.Step(0.01f);
-        Assert.Equal(LayerMgr.Building, bin.gameObject.layer);
+        Assert.Equal((LayerMgr.Building, LayerMgr.Building), (bin.gameObject.layer, cart.layer));
+        Assert.True(mover.Rigidbody.isKinematic);
 
         player.transform.position = Vector3.zero;
         player.IsDead = true;
@@ -262,6 +277,10 @@ public class GameTests
         Assert.True(car.transform.position.x > 20);
         EngineHost.Run(60, 0.5f);
         Assert.Equal(10, spawner.Cars.Count);
+        spawner.Cars[0].SetActive(false);
+        spawner.Cars[1].SetActive(false);
+        EngineHost.Run(12, 0.5f);
+        Assert.Equal(10, spawner.Cars.Count(spawned => spawned.activeSelf));
     }
 
     [Fact]
@@ -275,6 +294,11 @@ public class GameTests
         var state = npc.Animator.GetCurrentAnimatorStateInfo(0);
         Assert.True(npc.State == NPCController.ActionState.run ? npc.Speed == 4 && state.IsName("run") : npc.Speed == 2 && state.IsName("walk"));
         Assert.NotEqual(Vector3.zero, npc.transform.localPosition);
+        EngineHost.Run(210, 0.5f);
+        Assert.Equal(30, spawner.Npcs.Count);
+        spawner.Npcs[0].SetActive(false);
+        EngineHost.Run(8, 0.5f);
+        Assert.Equal(30, spawner.Npcs.Count(spawned => spawned.activeSelf));
     }
 
     [Fact]

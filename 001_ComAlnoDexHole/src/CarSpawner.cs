@@ -34,8 +34,8 @@ namespace Com.AlnoDex.Hole {
 
             void Spawner()
             {
-                // Swallowed cars are only disabled and stay in the list, so after ten spawns no
-                // more cars appear.
+                // Swallowed cars are only disabled, so they leave the list here and free their place.
+                Cars.RemoveAll(tmpCar => !tmpCar.activeSelf);
                 if (Cars.Count >= MaxCount)
                     return;
                 GameObject car = Prefabs[UnityEngine.Random.Range(0, Prefabs.Count)];

@@ -19,10 +19,9 @@ namespace Com.AlnoDex.Hole
 
             protected virtual void Start()
             {
-                Speed = 10.0f;
                 Rigidbody = gameObject.GetComponent<Rigidbody>();
                 if (Rigidbody == null)
-                    gameObject.AddComponent<Rigidbody>();
+                    Rigidbody = gameObject.AddComponent<Rigidbody>();
                 TrTarget = Path.GetNextNode(Path.TrStartNode);
             }
 

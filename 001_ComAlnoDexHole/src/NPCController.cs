@@ -24,7 +24,7 @@ namespace Com.AlnoDex.Hole
             {
                 base.Start();
                 // Move runs after base Start so the state's animation and speed are applied. An
-                // idle state keeps speed 10.
+                // idle state keeps the speed it was given.
                 Move();
             }
             public override void Stop()

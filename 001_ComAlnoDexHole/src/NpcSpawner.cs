@@ -42,10 +42,14 @@ namespace Com.AlnoDex.Hole
                 tmpObj.AddComponent<BaseBuilding>();
                 npcController.Path = Path;
                 Npcs.Add(tmpObj);
-                // Each coroutine starts the next one. The chain stops for good at 30 NPCs, even if
-                // some are later swallowed.
-                if (Npcs.Count < MaxCount)
-                    StartCoroutine(Spawner());
+                // Each coroutine starts the next one. At 30 NPCs the chain waits until swallowed ones,
+                // which are only disabled, have left the list.
+                while (Npcs.Count >= MaxCount)
+                {
+                    yield return null;
+                    Npcs.RemoveAll(npc => !npc.activeSelf);
+                }
+                StartCoroutine(Spawner());
             }
         }
     }
