@@ -118,8 +118,13 @@ public class LuaTests
         Scene.Fresh();
         LuaTable list = new List<string> { "a", "b" }.ToLuaTable();
         new Dictionary<string, int> { ["k"] = 3 }.ToLuaTable().Get("k", out int k);
-        Assert.Equal("b", list["1"]);
-        Assert.Null(list[1]);
+        var count = (LuaFunction)LuaManager.Instance.GetLuaEnv().DoString(@"return function(t)
+    local n = 0
+    for _ in ipairs(t) do n = n + 1 end
+    return #t, n
+end")[0];
+        Assert.Equal(new object[] { 2L, 2L }, count.Call(list));
+        Assert.Equal("b", list[2]);
         Assert.Equal(3, k);
         var parent = new GameObject("Parent");
         parent.transform.position = new Vector3(1, 0, 0);

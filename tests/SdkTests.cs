@@ -110,14 +110,14 @@ public class SdkTests : IDisposable
     public void ScriptExceptionsAreUploadedFourTimesAndNotAfterStatusZero()
     {
         Scene.Fresh(RuntimePlatform.Android);
-        string title = Uri.EscapeDataString("InvalidOperationException: boom");
+        string title = "InvalidOperationException: boom";
         Func<int> reports = () => server.Reports.Count(r => r["exp_title"] == title);
         StartGame().gameObject.AddComponent<Thrower>();
         Run(200, () => reports() >= 4);
         Run(20, () => false);
         Assert.Equal(4, reports());
         var report = server.Reports.First(r => r["exp_title"] == title);
-        Assert.Equal(("u1", "g1", Uri.EscapeDataString(SystemInfo.deviceModel)), (report["uid"], report["game"], report["phone_name"]));
+        Assert.Equal(("u1", "g1", SystemInfo.deviceModel), (report["uid"], report["game"], report["phone_name"]));
         Assert.Contains("Thrower.Update", report["exp_trace"]);
 
         Scene.Fresh(RuntimePlatform.Android);

@@ -100,7 +100,7 @@ public class GameStart : MonoBehaviour
         {
             string url = string.Format("{0}/report/status?game={1}", info.ip, info.gameId);
 
-            var www = UnityWebRequest.Get(url);
+            using var www = UnityWebRequest.Get(url);
             yield return www.SendWebRequest();
 
             if (!www.isNetworkError && !www.isHttpError)
@@ -131,16 +131,16 @@ public class GameStart : MonoBehaviour
 
             WWWForm form = new WWWForm();
 
-            form.AddField("uid", Uri.EscapeDataString(info.uid));
-            form.AddField("game", Uri.EscapeDataString(info.gameId));
-            form.AddField("exp_title", Uri.EscapeDataString(condition));
-            form.AddField("exp_trace", Uri.EscapeDataString(stackTrace));
-            form.AddField("phone_name", Uri.EscapeDataString(SystemInfo.deviceModel));
-            form.AddField("phone_system", Uri.EscapeDataString(SystemInfo.operatingSystem));
+            form.AddField("uid", info.uid);
+            form.AddField("game", info.gameId);
+            form.AddField("exp_title", condition);
+            form.AddField("exp_trace", stackTrace);
+            form.AddField("phone_name", SystemInfo.deviceModel);
+            form.AddField("phone_system", SystemInfo.operatingSystem);
 
             // The response is not checked; a failed upload is neither retried nor removed from the
             // count.
-            var www = UnityWebRequest.Post(string.Format("{0}/report/index", info.ip), form);
+            using var www = UnityWebRequest.Post(string.Format("{0}/report/index", info.ip), form);
             yield return www.SendWebRequest();
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Networking over HttpClient: the request runs in the background and the
 // coroutine that yields its operation resumes once it is done.
+using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -22,7 +23,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient Client = new HttpClient();
         private readonly HttpRequestMessage _request;
@@ -58,5 +59,7 @@ namespace UnityEngine.Networking
             });
             return operation;
         }
+
+        public void Dispose() => _request.Dispose();
     }
 }

@@ -143,8 +143,8 @@ namespace EvroVio.Lua
             return (LuaTable)UnitySingleton<LuaManager>.Instance.GetLuaEnv().DoString("return {}", "chunk", null)[0];
         }
         /// <summary>
-        /// Keys are the decimal strings of the position, not integers: three items give keys "0",
-        /// "1" and "2", so script-side # and ipairs see an empty table.
+        /// Keys are the one-based integer positions, as script-side # and ipairs expect: three items
+        /// give keys 1, 2 and 3.
         /// </summary>
         public static LuaTable CreateLuaTable(IEnumerable objs)
         {
@@ -152,7 +152,7 @@ namespace EvroVio.Lua
             int index = 0;
             foreach (var item in objs)
             {
-                listData[index.ToString()] = item;
+                listData[index + 1] = item;
                 index++;
             }
             return listData;
