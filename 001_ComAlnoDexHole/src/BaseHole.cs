@@ -22,7 +22,7 @@ namespace Com.AlnoDex.Hole
 
         public int HoleLevel;
         public int Layer = 0;
-        public float MoveSpeed = 10;
+        public float MoveSpeed = CommonData.MinMoveSpeed;
 
         private Transform TrHuangguan;
         public int KillCount = 0;
@@ -172,9 +172,9 @@ namespace Com.AlnoDex.Hole
             Transform[] tmpTrs = transform.GetComponentsInChildren<Transform>();
             foreach (Transform tmpTr in tmpTrs)
             {
-                // The trigger child is kept on layer 9, the same as LayerMgr.Trigger, whatever
-                // layer the rest of the hole uses.
-                tmpTr.gameObject.layer = tmpTr.name == "ColliderTrigger" ? 9 : layer;
+                // The trigger child is kept on LayerMgr.Trigger, whatever layer the rest of the hole
+                // uses.
+                tmpTr.gameObject.layer = tmpTr.name == "ColliderTrigger" ? LayerMgr.Trigger : layer;
             }
         }
         public void AddScore(BaseBuilding building)
@@ -202,7 +202,7 @@ namespace Com.AlnoDex.Hole
             CurLevelExp = UpLevelExp;
             SetHole(HoleLevel);
             // Speed grows by 0.5 per level above 1, so level 5 moves at 12.
-            MoveSpeed = 10 + (HoleLevel - 1) * 0.5f;
+            MoveSpeed = CommonData.MinMoveSpeed + (HoleLevel - 1) * CommonData.AddMoveSpeed;
             if (_trTongzi != null)
                 _trTongzi.transform.position = new Vector3(transform.position.x, -0.1f, transform.position.z);
         }

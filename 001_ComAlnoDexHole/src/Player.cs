@@ -72,16 +72,16 @@ namespace Com.AlnoDex.Hole
                 var tr = transform.GetChildByName("Resurrection");
                 tr.gameObject.SetActive(true);
                 // Ticks every 0.1 s for 5 s; the overlay hides itself once CurrentTime reaches 5.
-                _downTimer.StartInvokeRepeating(5, .1f, () =>
+                _downTimer.StartInvokeRepeating(CommonData.ResurrectionTime, .1f, () =>
                 {
                     var image = tr.GetImageByName("DownTime");
                     // The ring fills from 0 to 1 over the five seconds the timer runs.
-                    image.fillAmount = _downTimer.CurrentTime / 5f;
+                    image.fillAmount = _downTimer.CurrentTime / CommonData.ResurrectionTime;
                     var label = tr.GetTextByName("DownTimeLabel");
                     // Shows whole seconds left, rounded up: at CurrentTime 0.3 it reads 5, at 4.95
                     // it reads 1.
-                    label.text = (int) (5.0f - _downTimer.CurrentTime) + 1 + "";
-                    if (_downTimer.CurrentTime >= 5)
+                    label.text = (int) (CommonData.ResurrectionTime - _downTimer.CurrentTime) + 1 + "";
+                    if (_downTimer.CurrentTime >= CommonData.ResurrectionTime)
                     {
                         _downTimer.CancelInvoke();
                         tr.gameObject.SetActive(false);

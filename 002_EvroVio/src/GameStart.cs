@@ -42,7 +42,7 @@ public class GameStart : MonoBehaviour
     {
         Debug.Log("gamestart gameinit");
 
-        CommonData.GameMode = 1;
+        CommonData.GameMode = (int) GameMode.KillAnotherOne;
 
         QualitySettings.shadowDistance = 150.0f;
 
