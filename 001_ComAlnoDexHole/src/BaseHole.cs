@@ -95,7 +95,7 @@ namespace Com.AlnoDex.Hole
                     // The other hole counts as swallowed only when its centre lies within half the
                     // radius difference. For example, radii 6 and 2 give a distance under 2. Equal
                     // radii never kill.
-                    if (_tmpDistance < (float)Math.Abs(player.HoleRadius - HoleRadius) / 2)
+                    if (_tmpDistance < Math.Abs(player.HoleRadius - HoleRadius) / 2)
                     {
                         if (HoleRadius > player.HoleRadius)
                         {

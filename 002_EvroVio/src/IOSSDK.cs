@@ -178,16 +178,13 @@ public class IOSSDK : ISDK
         // holds their pointers; their targets are static methods tagged MonoPInvokeCallback, which
         // is what lets AOT builds call them from native code.
         p1 = new ReceiveMsgHandler(recevieMsgHandler);
-        var intp1 = Marshal.GetFunctionPointerForDelegate(p1);
-        initNetMsgCallback(intp1);
+        initNetMsgCallback(Marshal.GetFunctionPointerForDelegate(p1));
 
         p2 = new ReceiveEmojiHandler(recevieEmojiHandler);
-        var intp2 = Marshal.GetFunctionPointerForDelegate(p2);
-        initEmojiCallback(intp2);
+        initEmojiCallback(Marshal.GetFunctionPointerForDelegate(p2));
         
         p3 = new RestartHandler(restartHandler);
-        var intp3 = Marshal.GetFunctionPointerForDelegate(p3);
-        initRestartHandler(intp3);
+        initRestartHandler(Marshal.GetFunctionPointerForDelegate(p3));
     }
     
     /// <summary>

@@ -59,7 +59,7 @@ public class SingleInfo
 
     public override string ToString()
     {
-        string strSkins = String.Empty; ;
+        string strSkins = String.Empty;
 
         foreach (var item in cur_skins)
         {

@@ -63,8 +63,7 @@ namespace EvroVio.Lua
         public void RegisterToLuaTable(string lueFileName,LuaTable panel)
         {
             this.LuaScriptName = lueFileName;
-            object[] luaTableObjs = null;
-            luaTableObjs = UnitySingleton<LuaManager>.Instance.DoString(lueFileName);
+            object[] luaTableObjs = UnitySingleton<LuaManager>.Instance.DoString(lueFileName);
 
             LuaScript = luaTableObjs[0] as XLua.LuaTable;
             if (LuaScript == null)
