@@ -173,7 +173,7 @@ public class GameTests
         player.transform.position = new Vector3(80, 0, 80);
         Assert.True(ai.IsDead);
         Assert.Equal((1, 1, 10), (kills, player.KillCount, player.Score));
-        Assert.Equal(player, ai.AttAckPlayer);
+        Assert.Equal(player, ai.AttackPlayer);
         Assert.False(ai.HoleSkin.SkinObj.activeSelf);
         EngineHost.Run(5.2f);
         Assert.False(ai.IsDead);

@@ -41,7 +41,7 @@ namespace Com.AlnoDex.Hole
         public Text PlayerNameLab;
 
         public Vector3 ScreenPoint;
-        public BaseHole AttAckPlayer;
+        public BaseHole AttackPlayer;
         //被本玩家击杀的玩家
         public BaseHole DeadPlayer;
 
@@ -144,7 +144,7 @@ namespace Com.AlnoDex.Hole
         public virtual void IsKilled(BaseHole player)
         {
             KillFlag = 0;
-            AttAckPlayer = player;
+            AttackPlayer = player;
             IsDead = true;
             BlackHole.SetActive(false);
 

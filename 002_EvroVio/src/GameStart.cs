@@ -87,7 +87,7 @@ public class GameStart : MonoBehaviour
             // the fifth repeat on it is only counted, so a looping error cannot flood the server.
             if (exceptions[condition] < 5)
             {
-                StartCoroutine(UploadExpInfo(condition, stackTrace));
+                StartCoroutine(UploadExceptionInfo(condition, stackTrace));
             }
         }
     }
@@ -120,7 +120,7 @@ public class GameStart : MonoBehaviour
         yield return null;
     }
 
-    IEnumerator UploadExpInfo(string condition, string stackTrace)
+    IEnumerator UploadExceptionInfo(string condition, string stackTrace)
     {
         // Without game info the exception is counted but nothing is sent.
         GameInfo info = SDKHandler.Instance.GetGameInfo();

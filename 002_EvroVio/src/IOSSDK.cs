@@ -164,9 +164,9 @@ public class IOSSDK : ISDK
     
     #endregion
 
-    private static ReceiveMsgHandler p1;
-    private static ReceiveEmojiHandler p2;
-    private static RestartHandler p3;
+    private static ReceiveMsgHandler netMsgCallback;
+    private static ReceiveEmojiHandler emojiCallback;
+    private static RestartHandler restartCallback;
 
     /// <summary>
     /// Hands native code one function pointer per event kind; no data arrives from native until
@@ -177,14 +177,14 @@ public class IOSSDK : ISDK
         // The delegates are kept in static fields, or the GC could collect them while native code
         // holds their pointers; their targets are static methods tagged MonoPInvokeCallback, which
         // is what lets AOT builds call them from native code.
-        p1 = new ReceiveMsgHandler(recevieMsgHandler);
-        initNetMsgCallback(Marshal.GetFunctionPointerForDelegate(p1));
+        netMsgCallback = new ReceiveMsgHandler(receiveMsgHandler);
+        initNetMsgCallback(Marshal.GetFunctionPointerForDelegate(netMsgCallback));
 
-        p2 = new ReceiveEmojiHandler(recevieEmojiHandler);
-        initEmojiCallback(Marshal.GetFunctionPointerForDelegate(p2));
+        emojiCallback = new ReceiveEmojiHandler(receiveEmojiHandler);
+        initEmojiCallback(Marshal.GetFunctionPointerForDelegate(emojiCallback));
         
-        p3 = new RestartHandler(restartHandler);
-        initRestartHandler(Marshal.GetFunctionPointerForDelegate(p3));
+        restartCallback = new RestartHandler(restartHandler);
+        initRestartHandler(Marshal.GetFunctionPointerForDelegate(restartCallback));
     }
     
     /// <summary>
@@ -192,7 +192,7 @@ public class IOSSDK : ISDK
     /// than handling it here.
     /// </summary>
     [MonoPInvokeCallback(typeof(ReceiveMsgHandler))]
-    private static void recevieMsgHandler(IntPtr data, int len)
+    private static void receiveMsgHandler(IntPtr data, int len)
     {
         // A zero or negative length is dropped without freeing the pointer, so any buffer sent
         // with len <= 0 is never released here.
@@ -206,7 +206,7 @@ public class IOSSDK : ISDK
             // and frees every buffer with a positive length.
             Marshal.FreeHGlobal(data);
             // Logs the whole packet as UTF-8 text, which is also done for binary payloads.
-            Debug.Log("recevieMsgHandler : " + Encoding.UTF8.GetString(b));
+            Debug.Log("receiveMsgHandler : " + Encoding.UTF8.GetString(b));
             var p = new SReadPacket(b);
             Debug.Log("Rec Msg : " + p.MesgId + "," + p.Srcid);
             SDKHandler.Instance.AddRecNetData(p);
@@ -214,9 +214,9 @@ public class IOSSDK : ISDK
     }
 
     [MonoPInvokeCallback(typeof(ReceiveEmojiHandler))]
-    private static void recevieEmojiHandler(string data)
+    private static void receiveEmojiHandler(string data)
     {
-        Debug.Log("recevieEmojiHandler : " + data);
+        Debug.Log("receiveEmojiHandler : " + data);
         SDKHandler.Instance.AddEmojiData(data);
     }
 
@@ -261,7 +261,7 @@ public class IOSSDK : ISDK
     }
 
     /// <summary>
-    /// iOS delivers packets by callback (recevieMsgHandler), so polling always returns null here
+    /// iOS delivers packets by callback (receiveMsgHandler), so polling always returns null here
     /// and callers must handle null.
     /// </summary>
     public byte[] GetNetMsg()
@@ -338,9 +338,9 @@ public class IOSSDK : ISDK
         Elravex_MuteMultiAudioTalk(state);
     }
 
-    public void MuteSelfMultiAudioTalk(bool statue)
+    public void MuteSelfMultiAudioTalk(bool state)
     {
-        Elravex_MuteSelfMultiAudioTalk(statue);
+        Elravex_MuteSelfMultiAudioTalk(state);
     }
 
     public void UploadSingleInfo(string gameId, string jsonStr)

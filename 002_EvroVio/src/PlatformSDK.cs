@@ -137,9 +137,9 @@ public class PlatformSDK : ISDK
         sJavaObject.Call("muteAllRemoteAudioStreams", state);
     }
 
-    public void MuteSelfMultiAudioTalk(bool statue)
+    public void MuteSelfMultiAudioTalk(bool state)
     {
-        sJavaObject.Call("muteSelfAudioStreams", statue);
+        sJavaObject.Call("muteSelfAudioStreams", state);
     }
 
     public void UploadSingleInfo(string gameId, string jsonStr)

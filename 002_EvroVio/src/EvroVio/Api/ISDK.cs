@@ -22,7 +22,7 @@ namespace EvroVio.Api
         void Vibrate();
         int getStatusBarHeight();
         void MuteMultiAudioTalk(bool state);
-        void MuteSelfMultiAudioTalk(bool statue);
+        void MuteSelfMultiAudioTalk(bool state);
         void UploadSingleInfo(string gameId, string jsonStr);
         void ShowAds(string name, string type);
         void HideAds(string name);

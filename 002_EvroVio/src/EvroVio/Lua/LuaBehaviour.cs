@@ -307,19 +307,19 @@ namespace EvroVio.Lua
             }
         }
 
-        public void RegisterToLuaTable(string lueFileName)
+        public void RegisterToLuaTable(string luaFileName)
         {
-            LuaScriptName = lueFileName;
+            LuaScriptName = luaFileName;
             // Runs the named script as a chunk; the first value it returns must be the behaviour's
             // table.
-            var results = UnitySingleton<LuaManager>.Instance.DoString(lueFileName);
+            var results = UnitySingleton<LuaManager>.Instance.DoString(luaFileName);
 
             // If that first value is not a table, every handler stays null and this component does
             // nothing for its events.
             LuaScript = results[0] as LuaTable;
             if (LuaScript == null)
             {
-                Log.Error("lua script no table callback...." + lueFileName);
+                Log.Error("lua script no table callback...." + luaFileName);
             }
             else
             {

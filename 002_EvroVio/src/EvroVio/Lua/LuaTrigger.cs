@@ -133,17 +133,17 @@ namespace EvroVio.Lua
         /// functions exist when the engine runs them; OnEnable for the add itself has already
         /// passed.
         /// </summary>
-        public void RegisterToLuaTable(string lueFileName)
+        public void RegisterToLuaTable(string luaFileName)
         {
-            this.LuaScriptName = lueFileName;
-            object[] luaTableObjs = UnitySingleton<LuaManager>.Instance.DoString(lueFileName);
+            this.LuaScriptName = luaFileName;
+            object[] luaTableObjs = UnitySingleton<LuaManager>.Instance.DoString(luaFileName);
 
             // Only the first value returned by the script is used; if it is not a table, the error
             // is logged and every callback stays null.
             LuaScript = luaTableObjs[0] as XLua.LuaTable;
             if (LuaScript == null)
             {
-                Log.Error("lua script no table callback...." + lueFileName);
+                Log.Error("lua script no table callback...." + luaFileName);
             }
             else
             {

@@ -60,15 +60,15 @@ namespace EvroVio.Lua
         /// Same order as the trigger component: fields are set, callbacks are cached, then Awake is
         /// called at once, since the engine's Awake has already run.
         /// </summary>
-        public void RegisterToLuaTable(string lueFileName,LuaTable panel)
+        public void RegisterToLuaTable(string luaFileName,LuaTable panel)
         {
-            this.LuaScriptName = lueFileName;
-            object[] luaTableObjs = UnitySingleton<LuaManager>.Instance.DoString(lueFileName);
+            this.LuaScriptName = luaFileName;
+            object[] luaTableObjs = UnitySingleton<LuaManager>.Instance.DoString(luaFileName);
 
             LuaScript = luaTableObjs[0] as XLua.LuaTable;
             if (LuaScript == null)
             {
-                Log.Error("lua script no table callback...." + lueFileName);
+                Log.Error("lua script no table callback...." + luaFileName);
             }
             else
             {

@@ -128,15 +128,15 @@ namespace EvroVio.Lua
 
         #region 函数
 
-        public void RegisterToLuaTable(string lueFileName)
+        public void RegisterToLuaTable(string luaFileName)
         {
-            this.LuaScriptName = lueFileName;
-            object[] luaTableObjs = UnitySingleton<LuaManager>.Instance.DoString(lueFileName);
+            this.LuaScriptName = luaFileName;
+            object[] luaTableObjs = UnitySingleton<LuaManager>.Instance.DoString(luaFileName);
 
             LuaScript = luaTableObjs[0] as XLua.LuaTable;
             if (LuaScript == null)
             {
-                Log.Error("lua script no table callback...." + lueFileName);
+                Log.Error("lua script no table callback...." + luaFileName);
                 // On failure this returns before caching, so no script callback of this panel ever
                 // fires.
                 return;
